@@ -651,6 +651,7 @@ namespace GardaLix.SwiffChartGenerator
 
         public void ClearCache()
         {
+            _InitGenerate();
             COM.ClearCache();
         }
 
@@ -766,7 +767,7 @@ namespace GardaLix.SwiffChartGenerator
                     Title = value;
                 else if (name == "captions")
                     SetSeriesCaptionsFromString(value);
-                else if (name.Length > 8 && name.Substring(0, 8) == "seriesxy")
+                else if (name.Length >= 8 && name.Substring(0, 8) == "seriesxy")
                 {
                     // parse int
                     int index = 0;
@@ -775,7 +776,7 @@ namespace GardaLix.SwiffChartGenerator
                         SetSeriesXYValuesFromString(cur_index, value);
                     ++cur_index;
                 }
-                else if (name.Length > 6 && name.Substring(0, 6) == "series")
+                else if (name.Length >= 6 && name.Substring(0, 6) == "series")
                 {
                     // parse int
                     int index = 0;
