@@ -151,28 +151,22 @@ namespace GardaLix.SwiffChartGenerator
                 }
             }
 
-            List<string> along_values = new List<string>();
-            List<string> along_series = new List<string>();
+            List<string> row_titles = new List<string>();       // the title row, past the title column
+            List<string> column_titles = new List<string>();    // the title column, below the title row
             if (first_row == 1 && rows.Count > 0)
             {
                 for (int c = first_column; c < rows[0].Length; c++)
-                    along_values.Add(rows[0][c]);
+                    row_titles.Add(rows[0][c]);
             }
             if (first_column == 1)
             {
                 for (int r = first_row; r < rows.Count; r++)
-                    along_series.Add(rows[r][0]);
-            }
-            if (seriesincolumn != 0)
-            {
-                List<string> titles = along_values;
-                along_values = along_series;
-                along_series = titles;
+                    column_titles.Add(rows[r][0]);
             }
 
-            categories = along_values;
-            for (int i = 0; i < along_series.Count; i++)
-                GetOrAddSeries(i).caption = along_series[i];
+            // the titles along the values name the categories, those along the series the captions
+            categories = seriesincolumn != 0 ? column_titles : row_titles;
+            SetSeriesCaptionsFromArray((seriesincolumn != 0 ? row_titles : column_titles).ToArray());
         }
 
         public void SetCategoriesFromString(string categories)

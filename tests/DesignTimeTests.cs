@@ -22,7 +22,8 @@ public class DesignTimeTests
         start.UseShellExecute = false;
         start.RedirectStandardOutput = true;
         start.EnvironmentVariables["MONO_PATH"] = Path.Combine(root, "stubs", "System.Drawing.Design", "bin");
-        start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N"));
+        string registry = Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N"));
+        start.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
         string output;
         using (Process example = Process.Start(start))
         {
@@ -30,6 +31,7 @@ public class DesignTimeTests
             example.WaitForExit();
             Assert.True(example.ExitCode == 0, output);
         }
+        Directory.Delete(registry, true);
 
         string[] steps = output.Split(new[] { "After toolbox upgrade:" }, StringSplitOptions.None);
         Assert.Equal(2, steps.Length);

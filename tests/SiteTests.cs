@@ -48,7 +48,7 @@ public class SiteHost : MarshalByRefObject
     public override object InitializeLifetimeService() { return null; }
 }
 
-public class SiteFixture
+public class SiteFixture : IDisposable
 {
     public readonly string Root;
     readonly SiteHost host;
@@ -68,6 +68,11 @@ public class SiteFixture
             File.Copy(assembly, Path.Combine(Root, "bin", Path.GetFileName(assembly)));
 
         host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", Root);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(Root, true);
     }
 
     public byte[] Get(string page, string query, out string contentType)
