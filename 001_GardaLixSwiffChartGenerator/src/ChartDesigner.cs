@@ -23,20 +23,20 @@ namespace GardaLix.SwiffChartGenerator
 
         public override string GetDesignTimeHtml()
         {
-            string style = "background=\"#f3f2e7\";";
+            string style = "background:#f3f2e7;";
             WebControl wc = (WebControl)Component;
 
             int width = 0;
             int height = 0;
             if (!wc.Width.IsEmpty)
             {
-                style += "width=\"" + wc.Width.ToString() + "\";";
+                style += "width:" + wc.Width.ToString() + ";";
                 if (wc.Width.Type == UnitType.Pixel)
                     width = (int)wc.Width.Value;
             }
             if (!wc.Height.IsEmpty)
             {
-                style += "height=\"" + wc.Height.ToString() + "\";";
+                style += "height:" + wc.Height.ToString() + ";";
                 if (wc.Height.Type == UnitType.Pixel)
                     height = (int)wc.Height.Value;
             }
@@ -49,12 +49,12 @@ namespace GardaLix.SwiffChartGenerator
                 if (multiple > 100)
                     multiple = 100;
                 
-                style += "font=\"normal 68% verdana,arial,helvetica\";";
+                style += "font:normal 68% verdana,arial,helvetica;";
                 if (multiple != 100)
-                    style += "font-size=\"" + ((68 * multiple)/100) + "%\";";
+                    style += "font-size:" + ((68 * multiple)/100) + "%;";
             }
 
-            style += "word-wrap=\"break-word\";";
+            style += "word-wrap:break-word;";
 
             string text = "Swiff Chart<br>" + wc.ID + "<br>" + wc.Width.Value + " x " + wc.Height.Value;
 

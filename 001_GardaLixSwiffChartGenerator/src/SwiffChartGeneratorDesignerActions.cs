@@ -88,6 +88,7 @@ namespace GardaLix.SwiffChartGenerator
             try
             {
                 o = regKey.GetValue("InstallPath");
+                regKey.Close();
             }
             catch (Exception)
             {

@@ -29,6 +29,7 @@ namespace GardaLix.SwiffChartGenerator.Package
                 return;
 
             string installpath = (string)swiffchartgenerator_installation.GetValue(INSTALL_PATH_VALUE);
+            swiffchartgenerator_installation.Close();
             control_assembly = Assembly.LoadFile(Path.Combine(installpath, ASSEMBLY_NAME));
 
             ToolboxInitialized += new EventHandler(OnToolboxInitialized);
