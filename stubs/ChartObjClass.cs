@@ -696,6 +696,7 @@ namespace GardaLix.SwiffChartGenerator
                 return;
             FileInfo[] files = new DirectoryInfo(dir).GetFiles();
             Array.Sort(files, (a, b) => a.LastWriteTimeUtc.CompareTo(b.LastWriteTimeUtc));
+            string kept = Path.GetFullPath(kept_file);
             long total = 0;
             foreach (FileInfo f in files)
                 total += f.Length;
@@ -703,7 +704,7 @@ namespace GardaLix.SwiffChartGenerator
             {
                 if (total <= max_cache_size * 1024L)
                     break;
-                if (f.FullName == Path.GetFullPath(kept_file))
+                if (f.FullName == kept)
                     continue;
                 total -= f.Length;
                 f.Delete();
