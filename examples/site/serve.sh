@@ -5,7 +5,7 @@
 set -euo pipefail
 PORT=${PORT:-8080}
 here=$(cd "$(dirname "$0")" && pwd)
-dotnet build "$here/../../001_GardaLixSwiffChartGenerator/GardaLix.SwiffChartGenerator.csproj" -o "$here/www/bin"
+dotnet build "$here/../../GardaLix.SwiffChartGenerator/GardaLix.SwiffChartGenerator.csproj" -o "$here/www/bin"
 
 run=$(mktemp -d)
 sed -e "s/@PORT@/$PORT/" -e "s/@FASTCGI_PORT@/$((PORT + 1))/" "$here/nginx.conf" > "$run/nginx.conf"
