@@ -104,8 +104,7 @@ namespace GardaLix.SwiffChartGenerator
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            OutputFormat format = OutputFormat;
-            switch (format)
+            switch (OutputFormat)
             {
                 case OutputFormat.Flash:
                     {
@@ -592,8 +591,7 @@ namespace GardaLix.SwiffChartGenerator
             if (page == null)
                 return;
 
-            string doc_root = null;
-            doc_root = MapPath(page, "/");
+            string doc_root = MapPath(page, "/");
             if (doc_root == null)
             {
                 doc_root = page.Request.PhysicalApplicationPath;
@@ -743,7 +741,7 @@ namespace GardaLix.SwiffChartGenerator
                 else if (name == "animate")
                 {
                     value = value.Trim().ToLower();
-                    Animated = (value == "false" || value == "no" || value == "0" ? 0 : 1) != 0;
+                    Animated = !(value == "false" || value == "no" || value == "0");
                 }
                 else if (name == "width")
                 {
