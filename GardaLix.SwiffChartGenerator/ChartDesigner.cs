@@ -43,9 +43,9 @@ namespace GardaLix.SwiffChartGenerator
 
             if (width > 0 && height > 0)
             {
-                int std = 112;
-                int alt = 56;
-                int multiple = Math.Min(100 * width/std, 100 * height/alt); // percentage
+                int full_font_width = 112;
+                int full_font_height = 56;
+                int multiple = Math.Min(100 * width/full_font_width, 100 * height/full_font_height); // percentage
                 if (multiple > 100)
                     multiple = 100;
                 
