@@ -49,7 +49,7 @@ namespace GardaLix.SwiffChartGenerator
             return pd;
         }
 
-        public override System.ComponentModel.Design.DesignerActionItemCollection GetSortedActionItems()
+        public override DesignerActionItemCollection GetSortedActionItems()
         {
             DesignerActionItemCollection collection = new DesignerActionItemCollection();
 
