@@ -669,10 +669,11 @@ namespace GardaLix.SwiffChartGenerator
         public string GetOutputLocation()
         {
             string dir = CacheDir();
-            byte[] data = Render();
+            byte[] data = null;
             string name = cache_name;
             if (string.IsNullOrEmpty(name))
             {
+                data = Render();
                 using (SHA1 sha1 = SHA1.Create())
                     name = BitConverter.ToString(sha1.ComputeHash(data)).Replace("-", "").ToLower();
             }
@@ -682,7 +683,7 @@ namespace GardaLix.SwiffChartGenerator
             string file = Path.Combine(dir, name);
             if (!use_cache || !File.Exists(file))
             {
-                File.WriteAllBytes(file, data);
+                File.WriteAllBytes(file, data ?? Render());
                 TrimCache(dir, file);
             }
 
